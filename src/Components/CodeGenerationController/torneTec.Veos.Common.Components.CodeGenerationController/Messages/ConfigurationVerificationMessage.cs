@@ -1,0 +1,25 @@
+namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
+{
+    using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
+    using torneTec.Veos.Common.Libraries.VeosTypes;
+
+    /// <summary>
+    /// Represents a message that indicates that the code generation configuration verification
+    /// has been started.
+    /// </summary>
+    public class ConfigurationVerificationMessage : RawBuilderMessage
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ConfigurationVerificationMessage"/> class.
+        /// </summary>
+        public ConfigurationVerificationMessage()
+            : base(Severity.Information)
+        {
+            this.DialogFormat = DialogFormat.Message;
+            this.MainModuleNumber = 99;
+            this.SubModuleNumber = 1300;
+            this.ModuleName = "CodeGenerationController";
+            this.MessageCode = 3;
+        }
+    }
+}

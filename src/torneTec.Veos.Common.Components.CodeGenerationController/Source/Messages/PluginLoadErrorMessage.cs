@@ -1,0 +1,20 @@
+namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
+{
+  using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
+  using torneTec.Veos.Common.Libraries.VeosTypes;
+
+  public class PluginLoadErrorMessage : RawBuilderMessage
+  {
+    public PluginLoadErrorMessage(string exceptionDetails)
+      : base(Severity.Fatal)
+    {
+      this.DialogFormat = DialogFormat.UnformattedDialog;
+
+      this.MainModuleNumber = 99;
+      this.SubModuleNumber = 1300;
+      this.ModuleName = "CodeGenerationController";
+      this.MessageCode = 18;
+      this.AddParameter(exceptionDetails);
+    }
+  }
+}

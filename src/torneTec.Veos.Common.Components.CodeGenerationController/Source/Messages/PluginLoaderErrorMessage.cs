@@ -1,0 +1,19 @@
+namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
+{
+  using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
+  using torneTec.Veos.Common.Libraries.VeosTypes;
+
+  public class PluginLoaderErrorMessage : RawBuilderMessage
+  {
+    public PluginLoaderErrorMessage()
+      : base(Severity.Error)
+    {
+      this.DialogFormat = DialogFormat.FormattedDialog;
+
+      this.MainModuleNumber = 99;
+      this.SubModuleNumber = 1300;
+      this.ModuleName = "CodeGenerationController";
+      this.MessageCode = 19;
+    }
+  }
+}
