@@ -385,7 +385,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
                         sb.AppendLine();
                     }
 
-                    new PluginLoadErrorMessage(sb.ToString());
+                    new PluginLoadErrorMessage(sb.ToString()).Submit();
                     new PluginLoaderErrorMessage().Submit();
                 }       
             }
