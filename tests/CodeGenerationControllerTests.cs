@@ -120,24 +120,28 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
         public void ConfigurationErrorsAreReportedAndStopTheRun()
         {
             var ecuC = this.host.Module("EcuC", "EcuCMain");
-            var arranger = this.host.Controller.CreateCodeGenerator(new Libraries.BuilderCore.CodeGeneration.TargetPlatform("VEOS"));
-            Assert.Contains("UnsupportedModuleConfigurationMessage", HostFixture.MessageTypesDuring(() => arranger.AppendModuleConfiguration(ecuC, false)));
-            Assert.Throws<CodeGenerationControllerException>(() => arranger.AppendModuleConfiguration(ecuC, false));
+            var arranger = this.host.Arranger();
+            Assert.Contains("UnsupportedModuleConfigurationMessage", MessageTypesOfFailure(() => arranger.AppendModuleConfiguration(ecuC, false)));
 
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain"));
-            Assert.Contains("RequiredModuleConfigurationNotFoundMessage", HostFixture.MessageTypesDuring(() => arranger.StartCodeGeneration(HostFixture.NewOutputDirectory())));
-            Assert.Throws<CodeGenerationControllerException>(() => arranger.StartCodeGeneration(HostFixture.NewOutputDirectory()));
+            Assert.Contains("RequiredModuleConfigurationNotFoundMessage", MessageTypesOfFailure(() => arranger.StartCodeGeneration(HostFixture.NewOutputDirectory())));
 
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain"), this.host.Module("Com", "ComOther"), ecuC);
-            Assert.Contains("MulitpleModuleConfigurationsFoundMessage", HostFixture.MessageTypesDuring(() => arranger.StartCodeGeneration(HostFixture.NewOutputDirectory())));
+            Assert.Contains("MulitpleModuleConfigurationsFoundMessage", MessageTypesOfFailure(() => arranger.StartCodeGeneration(HostFixture.NewOutputDirectory())));
 
             var outputDirectory = HostFixture.NewOutputDirectory();
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain", "TxPeriod=ten"), ecuC);
-            Assert.Throws<CodeGenerationControllerException>(() => arranger.StartCodeGeneration(outputDirectory));
+            Assert.Contains("ConfigurationVerificationMessage", MessageTypesOfFailure(() => arranger.StartCodeGeneration(outputDirectory)));
             Assert.Empty(Directory.GetFiles(outputDirectory));
 
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain"), ecuC);
-            Assert.Contains("TargetDirectoryAccessFailedMessage", HostFixture.MessageTypesDuring(() => arranger.StartCodeGeneration(string.Empty)));
+            Assert.Contains("TargetDirectoryAccessFailedMessage", MessageTypesOfFailure(() => arranger.StartCodeGeneration(string.Empty)));
+        }
+
+        /// <summary>Asserts that the action fails with the controller's exception and returns the messages it submitted.</summary>
+        private static string[] MessageTypesOfFailure(System.Action action)
+        {
+            return HostFixture.MessageTypesDuring(() => Assert.Throws<CodeGenerationControllerException>(action));
         }
     }
 }

@@ -31,13 +31,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
         {
             var forwarder = Libraries.BuilderCore.BuilderCore.Default.MessageForwarder;
             var before = forwarder.Messages.Count;
-            try
-            {
-                action();
-            }
-            catch (Exceptions.CodeGenerationControllerException)
-            {
-            }
+            action();
 
             return forwarder.Messages.Skip(before).Select(message => message.GetType().Name).ToArray();
         }

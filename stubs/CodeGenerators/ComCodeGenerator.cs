@@ -43,17 +43,17 @@ namespace torneTec.Veos.Stubs.CodeGenerators
 
         public string ModuleConfigurationDefinitionReference
         {
-            get { return DefinitionReferenceOf(typeof(ComModuleConfiguration)); }
+            get { return ModuleConfiguration.DefinitionReferenceOf(typeof(ComModuleConfiguration)); }
         }
 
         public string[] RequiredModuleConfigurationDefinitionReferences
         {
-            get { return new[] { DefinitionReferenceOf(typeof(EcuCModuleConfiguration)) }; }
+            get { return new[] { ModuleConfiguration.DefinitionReferenceOf(typeof(EcuCModuleConfiguration)) }; }
         }
 
         public string[] OptionalModuleConfigurationDefinitionReferences
         {
-            get { return new[] { DefinitionReferenceOf(typeof(DetModuleConfiguration)) }; }
+            get { return new[] { ModuleConfiguration.DefinitionReferenceOf(typeof(DetModuleConfiguration)) }; }
         }
 
         public bool CopyGenericFiles { get; set; }
@@ -87,8 +87,8 @@ namespace torneTec.Veos.Stubs.CodeGenerators
             header.AppendLine("#define " + name.ToUpperInvariant() + "_CFG_H");
             foreach (var parameter in this.com.Parameters)
             {
-                header.AppendLine("#define " + name + "_" + parameter.Key + "_Value " + parameter.Value);
-                header.AppendLine("extern const long " + name + "_" + parameter.Key + ";");
+                header.AppendLine("#define " + this.VariableName(parameter.Key) + "_Value " + parameter.Value);
+                header.AppendLine("extern const long " + this.VariableName(parameter.Key) + ";");
             }
 
             header.AppendLine("#define COM_ECUC_CONFIGURATION \"" + this.ecuC.GetName() + "\"");
@@ -107,7 +107,7 @@ namespace torneTec.Veos.Stubs.CodeGenerators
             var source = new StringBuilder("#include \"" + name + "_Cfg.h\"" + Environment.NewLine);
             foreach (var parameter in this.com.Parameters)
             {
-                source.AppendLine("const long " + name + "_" + parameter.Key + " = " + parameter.Value + ";");
+                source.AppendLine("const long " + this.VariableName(parameter.Key) + " = " + parameter.Value + ";");
             }
 
             var codeFiles = new CodeFileCollection();
@@ -133,7 +133,7 @@ namespace torneTec.Veos.Stubs.CodeGenerators
             var group = new VariableDescriptorGroup(this.com.GetName());
             foreach (var parameter in this.com.Parameters)
             {
-                group.AddVariableDescriptor(new VariableDescriptor(this.com.GetName() + "_" + parameter.Key, "SLONG"));
+                group.AddVariableDescriptor(new VariableDescriptor(this.VariableName(parameter.Key), "SLONG"));
             }
 
             return group;
@@ -171,16 +171,17 @@ namespace torneTec.Veos.Stubs.CodeGenerators
             this.vpu = vpu;
         }
 
-        private static string DefinitionReferenceOf(Type moduleConfigurationType)
-        {
-            return ((DefinitionRefAttribute)Attribute.GetCustomAttribute(moduleConfigurationType, typeof(DefinitionRefAttribute))).Text;
-        }
-
         private static string WriteFile(string outputDirectory, string fileName, string content)
         {
             var path = Path.Combine(outputDirectory, fileName);
             File.WriteAllText(path, content);
             return path;
+        }
+
+        /// <summary>The name of a parameter's C variable, which is also its A2L measurement.</summary>
+        private string VariableName(string parameterName)
+        {
+            return this.com.GetName() + "_" + parameterName;
         }
 
         private ModuleConfiguration LastAdded(string definitionReference)

@@ -36,11 +36,14 @@ namespace torneTec.CmnEcuConfigBaseServices
 
         public string DefinitionReference
         {
-            get
-            {
-                var definitionRef = (DefinitionRefAttribute)Attribute.GetCustomAttribute(this.GetType(), typeof(DefinitionRefAttribute));
-                return definitionRef == null ? null : definitionRef.Text;
-            }
+            get { return DefinitionReferenceOf(this.GetType()); }
+        }
+
+        /// <summary>Gets the definition reference that a module configuration type declares with its [DefinitionRef].</summary>
+        public static string DefinitionReferenceOf(Type moduleConfigurationType)
+        {
+            var definitionRef = (DefinitionRefAttribute)Attribute.GetCustomAttribute(moduleConfigurationType, typeof(DefinitionRefAttribute));
+            return definitionRef == null ? null : definitionRef.Text;
         }
 
         public string GetName()
