@@ -5,6 +5,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
     using torneTec.Veos.Common.Components.CodeGenerationController.Enumerations;
     using torneTec.Veos.Common.Components.CodeGenerationController.Exceptions;
     using torneTec.Veos.Common.Libraries.BuilderTypes.Topology;
+    using torneTec.Veos.Common.Libraries.VeosTypes;
     using Xunit;
 
     [Collection("Host")]
@@ -33,14 +34,18 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
                 this.host.Module("Com", "ComMain", "TxPeriod=10", "RxTimeout=50"),
                 this.host.Module("EcuC", "EcuCMain"),
                 this.host.Module("Det", "DetMain"));
+            var outputDirectory = HostFixture.NewOutputDirectory();
             IGenerationResult result = null;
-            var messages = HostFixture.MessageTypesDuring(() => result = arranger.StartCodeGeneration(HostFixture.NewOutputDirectory()).Single());
+            var messages = HostFixture.MessageTypesDuring(() => result = arranger.StartCodeGeneration(outputDirectory).Single());
 
             var code = string.Concat(result.CodeFiles.Select(File.ReadAllText));
             Assert.Contains("const long ComMain_TxPeriod = 10;", code);
             Assert.Contains("#define ComMain_RxTimeout_Value 50", code);
             Assert.Contains("\"EcuCMain\"", code);
             Assert.Contains("\"DetMain\"", code);
+            Directory.Delete(outputDirectory, true);
+            Assert.Throws<CodeGenerationControllerException>(() => result.VariableDescriptionFile);
+            Directory.CreateDirectory(outputDirectory);
             var a2l = File.ReadAllText(result.VariableDescriptionFile.FullPath);
             Assert.Equal("ComMain.a2l", Path.GetFileName(result.VariableDescriptionFile.FullPath));
             Assert.Equal(2, a2l.Split("/begin MEASUREMENT").Length - 1);
@@ -97,7 +102,18 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
         [Fact]
         public void ResetCodeGeneratorsKeepsThePluginsWorking()
         {
-            this.host.Controller.ResetCodeGenerators();
+            var plugin = Path.Combine(System.AppContext.BaseDirectory, "Plugins", "torneTec.Veos.Stubs.CodeGenerators.dll");
+            File.Move(plugin, plugin + ".off");
+            try
+            {
+                this.host.Controller.ResetCodeGenerators();
+                Assert.Empty(this.host.Controller.GetSupportedDefinitionReferences());
+            }
+            finally
+            {
+                File.Move(plugin + ".off", plugin);
+                this.host.Controller.ResetCodeGenerators();
+            }
 
             Assert.Equal(3, this.host.Controller.GetSupportedDefinitionReferences().Length);
             var arranger = this.host.Arranger(this.host.Module("Com", "ComMain", "TxPeriod=10"), this.host.Module("EcuC", "EcuCMain"));
@@ -132,6 +148,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Tests
             var outputDirectory = HostFixture.NewOutputDirectory();
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain", "TxPeriod=ten"), ecuC);
             Assert.Contains("ConfigurationVerificationMessage", MessageTypesOfFailure(() => arranger.StartCodeGeneration(outputDirectory)));
+            Assert.Equal(Severity.Error, Libraries.BuilderCore.BuilderCore.Default.MessageForwarder.Messages.Last().Severity);
             Assert.Empty(Directory.GetFiles(outputDirectory));
 
             arranger = this.host.Arranger(this.host.Module("Com", "ComMain"), ecuC);

@@ -189,11 +189,16 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
 
                 this.ImportVariableDescription(varDescWriter);
 
-                varDescWriter.CreateResult(varDescFile.FullPath);
-
-                // cleanup
-                varDescWriter.AddCustomVariableSection -= this.OnAddCustomVariableSectionCalled;
-                this.ExportVariableDescription(varDescWriter);
+                try
+                {
+                    varDescWriter.CreateResult(varDescFile.FullPath);
+                }
+                finally
+                {
+                    // cleanup
+                    varDescWriter.AddCustomVariableSection -= this.OnAddCustomVariableSectionCalled;
+                    this.ExportVariableDescription(varDescWriter);
+                }
             }
             catch (VariableDescriptionHandlerException ex)
             {

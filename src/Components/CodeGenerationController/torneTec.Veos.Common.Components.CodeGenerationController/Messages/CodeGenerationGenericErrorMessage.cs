@@ -14,7 +14,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
         /// </summary>
         /// <param name="errorMessage">A message describing the error.</param>
         public CodeGenerationGenericErrorMessage(string errorMessage)
-            : base(Severity.Information)
+            : base(Severity.Error)
         {
             this.DialogFormat = DialogFormat.Message;
             this.MainModuleNumber = 99;

@@ -108,6 +108,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
             try
             {
                 resetCodeGenerators();
+                this.metaInfo = new LookupTable<string, Type>(defaultDetector.GetSupportedModuleDefinitions(false));
             }
             catch (Exception e)
             {
