@@ -15,9 +15,9 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
             : base(Severity.Information)
         {
             this.DialogFormat = DialogFormat.Message;
-            this.MainModuleNumber = 99;
-            this.SubModuleNumber = 1300;
-            this.ModuleName = "CodeGenerationController";
+            this.MainModuleNumber = CodeGenerationControllerComponent.MainModuleNumber;
+            this.SubModuleNumber = CodeGenerationControllerComponent.SubModuleNumber;
+            this.ModuleName = CodeGenerationControllerComponent.ModuleName;
             this.MessageCode = 7;
         }
     }

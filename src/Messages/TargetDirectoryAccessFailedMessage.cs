@@ -10,9 +10,9 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Messages
     {
       this.DialogFormat = DialogFormat.FormattedDialog;
 
-      this.MainModuleNumber = 99;
-      this.SubModuleNumber = 1300;
-      this.ModuleName = "CodeGenerationController";
+      this.MainModuleNumber = CodeGenerationControllerComponent.MainModuleNumber;
+      this.SubModuleNumber = CodeGenerationControllerComponent.SubModuleNumber;
+      this.ModuleName = CodeGenerationControllerComponent.ModuleName;
       this.MessageCode = 22;
       this.AddParameter(MessageParameter.EncodeFileInformation(targetDirectory));
     }
