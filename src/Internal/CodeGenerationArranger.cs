@@ -398,15 +398,13 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
                 var varDescResult = varDescResults.FirstOrDefault(item => String.Equals(item.Item1, definitionReference, StringComparison.InvariantCulture));
                 if (varDescResult != null)
                 {
-                    var result = new GenerationResult(codeFile.Item2, varDescResult.Item2);
-                    results.Add(result);
+                    results.Add(new GenerationResult(codeFile.Item2, varDescResult.Item2));
                     processedDefinitionReferences.Add(definitionReference);
 
                     continue;
                 }
 
-                var emptyResult2 = new GenerationResult(codeFile.Item2, emptyResult);
-                results.Add(emptyResult2);
+                results.Add(new GenerationResult(codeFile.Item2, emptyResult));
                 processedDefinitionReferences.Add(definitionReference);
             }
 

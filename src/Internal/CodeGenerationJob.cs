@@ -110,8 +110,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
                     throw new ArgumentException(Resources.CodeGenerationJob_CodeGenerationJob_UnsupportedDefinitionReference);
                 }
 
-                var job = new CodeGenerationJob(owner, definitionReference);
-                return job;
+                return new CodeGenerationJob(owner, definitionReference);
             }
             catch (Exception e)
             {
@@ -321,10 +320,10 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
         /// <param name="moduleConfigurations">The module configurations.</param>
         private void GetOptionalModuleConfigurations(IModule[] moduleConfigurations)
         {
-            foreach (var maybeModuleConfiguration in this.GetOptionalModuleDefinitions())
+            foreach (var referenceOfOptionalModuleConfiguration in this.GetOptionalModuleDefinitions())
             {
                 var optionalModuleConfiguration = this.FindModuleConfiguration(
-                    maybeModuleConfiguration, moduleConfigurations);
+                    referenceOfOptionalModuleConfiguration, moduleConfigurations);
                 if (optionalModuleConfiguration != null)
                 {
                     this.codeGenerator.Configuration.ModuleConfigurations.Add(optionalModuleConfiguration);

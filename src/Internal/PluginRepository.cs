@@ -126,11 +126,11 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
         /// </exception>
         public ICodeGenerator CreateCodeGenerator(string moduleDefinitionReference)
         {
-            var detector = this.GetCodeGeneratorsForDefinitionReference(moduleDefinitionReference, false);
+            var codeGenerators = this.GetCodeGeneratorsForDefinitionReference(moduleDefinitionReference, false);
 
             try
             {
-                return detector.SingleOrDefault();
+                return codeGenerators.SingleOrDefault();
             }
             catch (Exception ex)
             {
