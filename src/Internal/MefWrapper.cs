@@ -14,7 +14,6 @@ using torneTec.Veos.Common.Libraries.CodeGenerationBase.MetaData;
 namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
 {
     using System.ComponentModel.Composition;
-    using global::torneTec.Veos.Common.Components.CodeGenerationController;
 
     /// <summary>
     /// Wrapper for all MEF calls.
@@ -36,7 +35,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
         /// <summary>
         /// The MEF catalog.
         /// </summary>
-        private System.ComponentModel.Composition.Primitives.ComposablePartCatalog catalog; 
+        private ComposablePartCatalog catalog; 
         
         #endregion
 
@@ -282,7 +281,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
             }
 
             var loadedFiles = catalog.LoadedFiles.ToArray();
-            var foundFiles = Directory.GetFiles(catalog.FullPath, catalog.SearchPattern).ToArray();
+            var foundFiles = Directory.GetFiles(catalog.FullPath, catalog.SearchPattern);
             if (loadedFiles.Length != foundFiles.Length)
             {
                 var unloadedFiles = foundFiles.Select(Path.GetFileName).Except(loadedFiles.Select(Path.GetFileName));
@@ -376,7 +375,7 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
                     var typeLoadException = (ReflectionTypeLoadException)ex;
                     var sb = new StringBuilder(ex.Message);
                     sb.AppendLine();
-                    sb.AppendLine(ex.StackTrace.ToString());
+                    sb.AppendLine(ex.StackTrace);
                     sb.AppendLine();
                     sb.AppendLine("Loader exceptions are:");
                     foreach (Exception loaderEx in typeLoadException.LoaderExceptions)

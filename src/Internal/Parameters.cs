@@ -162,11 +162,11 @@ namespace torneTec.Veos.Common.Components.CodeGenerationController.Internal
         {
             string codeGenComponentLocation = Path.GetDirectoryName(typeof(Parameters).Assembly.Location);
             PluginDirectory = Path.Combine(codeGenComponentLocation, PluginSubDirectoryName);
-            initializer = new Action(MefWrapper.Default.Initialize);
-            referenceLister = new Func<IEnumerable<KeyValuePair<string, Type>>>(MefWrapper.Default.GetCodeGeneratorsModuleDefinitions);
-            additionalReferenceLister = new Func<bool, IEnumerable<KeyValuePair<string, Type>>>(MefWrapper.Default.GetAdditionalModuleConfigurationTypes);
-            detector = new Func<string, ICodeGenerator[]>(MefWrapper.Default.FindCodeGenerators);
-            resetMethod = new Action(MefWrapper.Default.ResetCodeGenerators);
+            initializer = MefWrapper.Default.Initialize;
+            referenceLister = MefWrapper.Default.GetCodeGeneratorsModuleDefinitions;
+            additionalReferenceLister = MefWrapper.Default.GetAdditionalModuleConfigurationTypes;
+            detector = MefWrapper.Default.FindCodeGenerators;
+            resetMethod = MefWrapper.Default.ResetCodeGenerators;
         }
 
         #endregion
